@@ -1,0 +1,13 @@
+namespace BelmeZa
+{
+    using UnityEngine;
+    using UnityEngine.Scripting;
+
+    /// <summary>
+    /// Texture handle carrying the atlas data it was built from.
+    /// </summary>
+    internal interface ITextureCacheHandle : IAtlasMakerCacheHandle<Texture2D>
+    {
+        AtlasData AtlasData { get; }
+    }
+}
