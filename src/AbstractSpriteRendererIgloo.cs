@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Assertions;
 using BelmeZa.Extension.Unity;
 using BelmeZa.Logging;
 using BelmeZa.Extension.Dotnet;

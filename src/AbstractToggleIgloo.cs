@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using BelmeZa.Extension;
@@ -142,7 +141,7 @@ namespace BelmeZa
                 // state.
                 if (!IsInteractable())
                 {
-                    return (int)UGUIEventState.Disabled;
+                    return (int)UGUISelectionState.Disabled;
                 }
 
                 return (int)currentSelectionState;

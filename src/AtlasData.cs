@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System;
 using BelmeZa.Logging;
 using BelmeZa.Extension.Dotnet;
+using BelmeZa.CommonInterface.RData;
 
 namespace BelmeZa
 {

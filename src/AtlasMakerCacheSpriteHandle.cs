@@ -10,7 +10,7 @@ namespace BelmeZa
 internal class AtlasMakerCacheSpriteHandle : AbstractAtlasMakerCacheHandle<Sprite>
 {
 
-	private readonly SpriteData m_SpriteData;
+	protected readonly SpriteData m_SpriteData;
 	internal readonly float m_PixelPerUnit;
 
 	internal readonly bool m_HorizontalFlip;
@@ -37,7 +37,7 @@ internal class AtlasMakerCacheSpriteHandle : AbstractAtlasMakerCacheHandle<Sprit
 		if ( ShouldUnload() ) UnloadSprite();
 	}
 
-	private void SetSprite( Sprite aSprite )
+	protected void SetSprite( Sprite aSprite )
 	{
 		CachedObject = aSprite;
 		SetState( AtlasMakerCacheState.Loaded );

@@ -1,7 +1,6 @@
 namespace BelmeZa
 {
     using UnityEngine;
-    using UnityEngine.Scripting;
 
     /// <summary>
     /// Texture handle carrying the atlas data it was built from.
