@@ -87,14 +87,28 @@ namespace UnityEngine
             name = aName;
         }
 
+        public bool activeSelf { get; private set; } = true;
+
+        /// <summary>
+        /// The components of an inactive game object wait for it to turn active before their Awake, as when the
+        /// engine loads a scene: the host sets their fields in between.
+        /// </summary>
+        public void SetActive(bool aValue)
+        {
+            activeSelf = aValue;
+            foreach (Component vComponent in m_Components.ToArray())
+            {
+                vComponent.Wake();
+            }
+        }
+
         public T AddComponent<T>() where T : Component
         {
             return (T) AddComponent(typeof(T));
         }
 
         /// <summary>
-        /// Adds the components that the type requires first, then runs Awake and, when enabled, OnEnable; Start
-        /// waits for the next frame step.
+        /// Adds the components that the type requires first, then wakes it; Start waits for the next frame step.
         /// </summary>
         public Component AddComponent(Type aType)
         {
@@ -110,13 +124,7 @@ namespace UnityEngine
             vComponent.m_GameObject = this;
             vComponent.name = name;
             m_Components.Add(vComponent);
-            vComponent.Send("Awake");
-            Behaviour vBehaviour = vComponent as Behaviour;
-            if (vBehaviour != null && vBehaviour.enabled && !vBehaviour.m_Destroyed)
-            {
-                vBehaviour.Activate(true);
-            }
-
+            vComponent.Wake();
             if (vComponent is MonoBehaviour)
             {
                 Engine.s_Starting.Add((MonoBehaviour) vComponent);
@@ -152,6 +160,7 @@ namespace UnityEngine
     public class Component : Object
     {
         internal GameObject m_GameObject;
+        internal bool m_Awoken;
 
         public GameObject gameObject
         {
@@ -179,6 +188,24 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// On an active game object: Awake once, then OnEnable when enabled.
+        /// </summary>
+        internal void Wake()
+        {
+            if (m_GameObject.activeSelf && !m_Awoken)
+            {
+                m_Awoken = true;
+                Send("Awake");
+            }
+
+            Behaviour vBehaviour = this as Behaviour;
+            if (vBehaviour != null && !m_Destroyed)
+            {
+                vBehaviour.Activate(vBehaviour.enabled && m_Awoken && m_GameObject.activeSelf);
+            }
+        }
+
         internal override void DestroyObject()
         {
             Behaviour vBehaviour = this as Behaviour;
@@ -187,7 +214,11 @@ namespace UnityEngine
                 vBehaviour.Activate(false);
             }
 
-            Send("OnDestroy");
+            if (m_Awoken)
+            {
+                Send("OnDestroy");
+            }
+
             Engine.StopCoroutines(this);
             m_GameObject.m_Components.Remove(this);
             base.DestroyObject();
@@ -208,9 +239,9 @@ namespace UnityEngine
             set
             {
                 m_Enabled = value;
-                if (!m_Destroyed && m_GameObject.m_Components.Contains(this))
+                if (m_Awoken && !m_Destroyed)
                 {
-                    Activate(value);
+                    Activate(value && m_GameObject.activeSelf);
                 }
             }
         }
