@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using BelmeZa;
+using BelmeZa.AtlasMaker.Bridge;
 using BelmeZa.CommonInterface.RData;
 using UnityEngine;
 
@@ -11,6 +12,20 @@ namespace Example
     /// </summary>
     public static class GameAssets
     {
+        /// <summary>
+        /// Gives the library the logger, the game's two resolution references with SD as the main one, an HD
+        /// screen, and the scene's AtlasMakerCacheManager.
+        /// </summary>
+        public static void StartScene(UnityEngine.ILogger aLogger)
+        {
+            RuntimeBridge.Self.Logger = aLogger;
+            ResolutionManager.References.Add(new ResolutionReference { m_ResolutionNameInEnum = "SD", m_Width = 960, m_Height = 540 });
+            ResolutionManager.References.Add(new ResolutionReference { m_ResolutionNameInEnum = "HD", m_Width = 1920, m_Height = 1080 });
+            ResolutionManager.MainResolutionReference = ResolutionManager.References[0];
+            Screen.SetResolution(1920, 1080, true);
+            new GameObject("AtlasMakerCacheManager").AddComponent<AtlasMakerCacheManager>();
+        }
+
         /// <summary>
         /// An atlas with data for both resolutions: the HD atlas is the SD one at twice the pixels.
         /// </summary>

@@ -18,12 +18,7 @@ namespace Example
         private static void Main()
         {
             ListLogger vLogger = new ListLogger();
-            RuntimeBridge.Self.Logger = vLogger;
-            ResolutionManager.References.Add(new ResolutionReference { m_ResolutionNameInEnum = "SD", m_Width = 960, m_Height = 540 });
-            ResolutionManager.References.Add(new ResolutionReference { m_ResolutionNameInEnum = "HD", m_Width = 1920, m_Height = 1080 });
-            ResolutionManager.MainResolutionReference = ResolutionManager.References[0];
-            Screen.SetResolution(1920, 1080, true);
-            new GameObject("AtlasMakerCacheManager").AddComponent<AtlasMakerCacheManager>();
+            GameAssets.StartScene(vLogger);
             GameAtlas vAtlas = GameAssets.CreateAtlas("ui");
 
             // J1: the atlas data that the atlas picks for each resolution index.

@@ -73,7 +73,6 @@ namespace UnityEngine
 
     public enum SpriteMeshType
     {
-        FullRect = 0,
         Tight = 1
     }
 

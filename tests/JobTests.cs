@@ -96,6 +96,8 @@ namespace AtlasMaker.Tests
             Assert.Equal("plain (from Atlas)", vImage.sprite.name);
 
             vImage.SpriteName = "bordered";
+            GameAssets.Frames();
+            Assert.Equal(new Vector4(2, 2, 4, 4), vImage.sprite.border);
             vImage.FlipVertical = true;
             GameAssets.Frames();
             Assert.Equal(new Vector4(2, 4, 4, 2), vImage.sprite.border);

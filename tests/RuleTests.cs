@@ -115,7 +115,7 @@ namespace AtlasMaker.Tests
         }
 
         [Fact]
-        public void Controller_SupersededSpriteLoadCallsNobodyBack()
+        public void Controller_NewLoadsReleaseWhatTheyReplaceAndSupersededOnesCallNobodyBack()
         {
             List<string> vShown = new List<string>();
             SpriteDataController vController = new SpriteDataController(() => { }, aSprite => vShown.Add(aSprite.name));
@@ -128,6 +128,8 @@ namespace AtlasMaker.Tests
             GameAssets.Frames();
 
             Assert.Equal(new[] { "bordered (from Atlas)" }, vShown);
+            vController.LoadTexture(Scene.Atlas());
+            Assert.Null(vAtlas.GetEntry(1).target);
         }
 
         [Fact]
@@ -180,7 +182,7 @@ namespace AtlasMaker.Tests
         [Fact]
         public void ColorLink_UsesItsOwnColorsAndTurnsOffWithoutASelectable()
         {
-            GameButton vButton = GameAssets.Spawn<GameButton>("button", aButton => { });
+            GameButton vButton = GameAssets.Spawn<GameButton>("button", aButton => aButton.colors = new ColorBlock { highlightedColor = Color.black });
             GameColorLink vLink = GameAssets.Spawn<GameColorLink>("label", aLink =>
             {
                 aLink.gameObject.AddComponent<Image>();

@@ -1,7 +1,5 @@
 using BelmeZa;
-using BelmeZa.AtlasMaker.Bridge;
 using Example;
-using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -19,12 +17,7 @@ namespace AtlasMaker.Tests
 
         static Scene()
         {
-            RuntimeBridge.Self.Logger = s_Logger;
-            ResolutionManager.References.Add(new ResolutionReference { m_ResolutionNameInEnum = "SD", m_Width = 960, m_Height = 540 });
-            ResolutionManager.References.Add(new ResolutionReference { m_ResolutionNameInEnum = "HD", m_Width = 1920, m_Height = 1080 });
-            ResolutionManager.MainResolutionReference = ResolutionManager.References[0];
-            Screen.SetResolution(1920, 1080, true);
-            new GameObject("AtlasMakerCacheManager").AddComponent<AtlasMakerCacheManager>();
+            GameAssets.StartScene(s_Logger);
         }
 
         /// <summary>
