@@ -90,6 +90,10 @@ namespace BelmeZa
             return true;
         }
 
+        /// <summary>
+        /// Loads a flipped variation of the sprite and hands it to the sprite callback; a load that a later one
+        /// replaces before it ends calls nobody back.
+        /// </summary>
         public void LoadSprite(SpriteData aSpriteData, Texture2D aTexture, float aPixelPerUnit, bool aHorizontalFlip, bool aVerticalFlip)
         {
             if (!AtlasMakerCacheManager.IsCachingEnabled)
@@ -102,6 +106,9 @@ namespace BelmeZa
             SetSpriteHandle(AtlasMakerCache.LoadSprite(aSpriteData, aTexture, aPixelPerUnit, aHorizontalFlip, aVerticalFlip));
         }
 
+        /// <summary>
+        /// Loads the sprite around the given pivot, as a sprite renderer shows it.
+        /// </summary>
         public void LoadSprite(SpriteData aSpriteData, Texture2D aTexture, float aPixelPerUnit, Vector2 aPivotOverride)
         {
             if (!AtlasMakerCacheManager.IsCachingEnabled)
@@ -154,6 +161,9 @@ namespace BelmeZa
             SpriteStateLoaded();
         }
 
+        /// <summary>
+        /// Hands the sprite handle back to the cache.
+        /// </summary>
         public void ReleaseSprite()
         {
             if (m_SpriteHandle.IsNotNullExt())
@@ -164,6 +174,9 @@ namespace BelmeZa
             }
         }
 
+        /// <summary>
+        /// Hands the atlas texture handle back to the cache; AtlasData and Texture are null again.
+        /// </summary>
         public void ReleaseAtlasTexture()
         {
             if (m_TextureHandle.IsNotNullExt())
