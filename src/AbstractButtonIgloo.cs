@@ -246,8 +246,8 @@ namespace BelmeZa
 
         protected void ReleaseControllers()
         {
-            // In the editor the controller is kept and never released here.
-            if (Application.isEditor)
+            // In edit mode the controller is kept and never released here.
+            if (!Application.isPlaying)
             {
                 return;
             }

@@ -300,9 +300,9 @@ namespace BelmeZa
 
         protected virtual void ReleaseControllers()
         {
-            // In the editor the controller is kept, so edit-mode reloads do not free shared cache
+            // In edit mode the controller is kept, so edit-mode reloads do not free shared cache
             // entries.
-            if (!Application.isEditor && m_SpriteController.IsNotNullExt())
+            if (Application.isPlaying && m_SpriteController.IsNotNullExt())
             {
                 m_SpriteController.Release();
                 m_SpriteController = null;

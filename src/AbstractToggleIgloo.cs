@@ -247,8 +247,8 @@ namespace BelmeZa
 
         protected virtual void ReleaseControllers()
         {
-            // In the editor the controller is kept so that shared atlas entries stay loaded.
-            if (!Application.isEditor && m_SpriteController.IsNotNullExt())
+            // In edit mode the controller is kept so that shared atlas entries stay loaded.
+            if (Application.isPlaying && m_SpriteController.IsNotNullExt())
             {
                 m_SpriteController.Release();
                 m_SpriteController = null;

@@ -46,10 +46,10 @@ namespace BelmeZa
 
         public void LoadTexture(AtlasData aAtlasData)
         {
+            // The atlas held before is handed back and unsubscribed first, even when no new one is given.
+            Release();
             AtlasData = aAtlasData;
             if(AtlasData.IsNull()) return;
-
-            if(m_TextureHandler.IsNotNull()) m_TextureHandler.Release();
 
             if (Application.isEditor)
             {

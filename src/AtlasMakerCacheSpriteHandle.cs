@@ -33,8 +33,8 @@ internal class AtlasMakerCacheSpriteHandle : AbstractAtlasMakerCacheHandle<Sprit
 	{
 		base.Release();
 		// The sprite is destroyed once no user holds it, unless the atlas/sprite pair is marked
-		// persistent.
-		if ( ShouldUnload() ) UnloadSprite();
+		// persistent. A release during the load leaves that to SetSprite, so no second load starts.
+		if ( ShouldUnload() && State != AtlasMakerCacheState.Loading ) UnloadSprite();
 	}
 
 	protected void SetSprite( Sprite aSprite )

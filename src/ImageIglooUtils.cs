@@ -69,9 +69,9 @@ internal class ImageIglooUtils
 		}
 
 		var sprite = Sprite.Create( spriteTexture, rect, aPivotOverride, aPixelPerUnit, 0, SpriteMeshType.Tight, border );
-		// Unlike the flip overload, this one sets the name without a null check, and the border is
-		// never swapped for flips.
-		sprite.name = string.Format("{0} (from Atlas)", aSpriteData.m_Name);
+		// As in the flip overload, the name is set only on success; the border is never swapped for
+		// flips.
+		if ( sprite != null ) sprite.name = string.Format("{0} (from Atlas)", aSpriteData.m_Name);
 		return sprite;
 	}
 
