@@ -46,7 +46,8 @@ namespace BelmeZa
 
         public void LoadTexture(AtlasData aAtlasData)
         {
-            // The atlas held before is handed back and unsubscribed first, even when no new one is given.
+            // The atlas held before is handed back and unsubscribed first, even when no new one is
+            // given.
             Release();
             AtlasData = aAtlasData;
             if(AtlasData.IsNull()) return;

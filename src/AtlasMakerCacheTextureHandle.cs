@@ -29,7 +29,8 @@ internal class AtlasMakerCacheTextureHandle : AbstractAtlasMakerCacheHandle<Text
 	private void SetTexture( Texture2D aTexture )
 	{
 		CachedObject = aTexture;
-		// A texture reference that yields no texture ends the load in Error, as missing atlas data does.
+		// A texture reference that yields no texture ends the load in Error, as missing atlas data
+		// does.
 		SetState( aTexture == null ? AtlasMakerCacheState.Error : AtlasMakerCacheState.Loaded );
 		// If all users released during the load, the texture is unloaded as soon as it arrives.
 		if ( ShouldUnload() ) UnloadTexture();
