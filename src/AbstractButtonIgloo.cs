@@ -343,36 +343,36 @@ namespace BelmeZa
                 return;
             }
 
-            Color  lTitnColor;
+            Color  lTintColor;
             Sprite lStateSprite;
             string lTriggerName;
 
             switch (aState)
             {
                 case SelectionState.Normal:
-                    lTitnColor = colors.normalColor;
+                    lTintColor = colors.normalColor;
                     // The normal state uses a null override sprite, which shows the image's own
                     // sprite again.
                     lStateSprite = null;
                     lTriggerName = animationTriggers.normalTrigger;
                     break;
                 case SelectionState.Highlighted:
-                    lTitnColor = colors.highlightedColor;
+                    lTintColor = colors.highlightedColor;
                     lStateSprite = spriteState.highlightedSprite;
                     lTriggerName = animationTriggers.highlightedTrigger;
                     break;
                 case SelectionState.Pressed:
-                    lTitnColor = colors.pressedColor;
+                    lTintColor = colors.pressedColor;
                     lStateSprite = spriteState.pressedSprite;
                     lTriggerName = animationTriggers.pressedTrigger;
                     break;
                 case SelectionState.Disabled:
-                    lTitnColor = colors.disabledColor;
+                    lTintColor = colors.disabledColor;
                     lStateSprite = spriteState.disabledSprite;
                     lTriggerName = animationTriggers.disabledTrigger;
                     break;
                 default:
-                    lTitnColor = Color.black;
+                    lTintColor = Color.black;
                     lStateSprite = null;
                     lTriggerName = string.Empty;
                     break;
@@ -383,7 +383,7 @@ namespace BelmeZa
                 case UGUITransitionState.ColorTint:
                     // The colour multiplier scales the state colour, so a multiplier of 2 doubles
                     // every channel.
-                    StartColorTween(lTitnColor*colors.colorMultiplier, aInstant);
+                    StartColorTween(lTintColor*colors.colorMultiplier, aInstant);
                     break;
                 case UGUITransitionState.SpriteSwap:
                     DoSpriteSwap(lStateSprite);
@@ -394,7 +394,7 @@ namespace BelmeZa
                 // Both applies the colour tint and the sprite swap together; it has no matching
                 // base transition value.
                 case UGUITransitionState.Both:
-                    StartColorTween(lTitnColor*colors.colorMultiplier, aInstant);
+                    StartColorTween(lTintColor*colors.colorMultiplier, aInstant);
                     DoSpriteSwap(lStateSprite);
                     break;
             }

@@ -240,11 +240,11 @@ public abstract class AbstractImageIgloo<T> : Image, IImageOverride where T :cla
                 // The sprite is stored rotated, so width comes from the stored height and height
                 // from the stored width. Example: a stored 40x100 at pixelsPerUnit 1 gives a size
                 // of 100x40.
-                var widht = overrideSprite.rect.height / pixelsPerUnit;
+                var width = overrideSprite.rect.height / pixelsPerUnit;
                 var height = overrideSprite.rect.width / pixelsPerUnit;
                 // Collapsing the anchors makes sizeDelta equal to the actual size.
                 rectTransform.anchorMax = rectTransform.anchorMin;
-                rectTransform.sizeDelta = new Vector2(widht, height);
+                rectTransform.sizeDelta = new Vector2(width, height);
                 SetAllDirty();
             }
         }
@@ -314,14 +314,14 @@ public abstract class AbstractImageIgloo<T> : Image, IImageOverride where T :cla
     /// <summary>
     /// Control the flipping on horizontal and vertical
     /// </summary>
-    public void Flip(bool aHorizontal, bool aVertial)
+    public void Flip(bool aHorizontal, bool aVertical)
     {
         // Both flags are set before a single reload.
-        if (m_FlipHorizontal == aHorizontal && m_FlipVertical == aVertial)
+        if (m_FlipHorizontal == aHorizontal && m_FlipVertical == aVertical)
             return;
 
         m_FlipHorizontal = aHorizontal;
-        m_FlipVertical = aVertial;
+        m_FlipVertical = aVertical;
         OnSpriteChanged();
     }
 
@@ -400,9 +400,9 @@ public abstract class AbstractImageIgloo<T> : Image, IImageOverride where T :cla
             float combinedBorders = border[i] + border[i + 2];
             if (rect.size[i] < combinedBorders && combinedBorders != 0f)
             {
-                float num2 = rect.size[i] / combinedBorders;
-                border[i] *= num2;
-                border[i + 2] *= num2;
+                float shrinkFactor = rect.size[i] / combinedBorders;
+                border[i] *= shrinkFactor;
+                border[i + 2] *= shrinkFactor;
             }
         }
         return border;
@@ -564,8 +564,8 @@ public abstract class AbstractImageIgloo<T> : Image, IImageOverride where T :cla
                 // The 3x3 grid gives up to nine quads. The centre is skipped when fillCenter is
                 // off.
                 if (!fillCenter && i == 1 && j == 1) continue;
-                int num4 = j + 1;
-                AddQuad(toFill, new Vector2(s_VertScratch[i].x, s_VertScratch[j].y), new Vector2(s_VertScratch[next].x, s_VertScratch[num4].y), color, new Vector2(s_UVScratch[i].x, s_UVScratch[j].y), new Vector2(s_UVScratch[next].x, s_UVScratch[num4].y));
+                int nextJ = j + 1;
+                AddQuad(toFill, new Vector2(s_VertScratch[i].x, s_VertScratch[j].y), new Vector2(s_VertScratch[next].x, s_VertScratch[nextJ].y), color, new Vector2(s_UVScratch[i].x, s_UVScratch[j].y), new Vector2(s_UVScratch[next].x, s_UVScratch[nextJ].y));
             }
         }
     }

@@ -269,7 +269,7 @@ namespace BelmeZa
             }
 
             // A null or unknown name gives null data for that state.
-            SpriteStateData aSpriteStateData = new SpriteStateData
+            SpriteStateData lSpriteStateData = new SpriteStateData
             {
                 HighlightedSpriteData = AtlasData.FindSpriteData(m_HighlightSpriteName),
                 PressedSpriteData = AtlasData.FindSpriteData(m_PressedSpriteName),
@@ -278,7 +278,7 @@ namespace BelmeZa
             
             // The state sprites are always loaded unflipped, at pixels per unit scaled by the
             // resolution ratio.
-            GetSpriteController().LoadSpriteState(aSpriteStateData, Texture, AtlasData.m_PixelUnits * ResolutionManager.CurrentResolutionRefRatio, false, false);
+            GetSpriteController().LoadSpriteState(lSpriteStateData, Texture, AtlasData.m_PixelUnits * ResolutionManager.CurrentResolutionRefRatio, false, false);
         }
 
         private SpriteDataController GetSpriteController()
