@@ -145,7 +145,7 @@ namespace BelmeZa
                     m_SpriteController.ReleaseSprite();
                 }
 
-                RefreshSprite(AbstractSpriteRendererIgloo<T>.InvisibleSprite);
+                RefreshSprite(InvisibleSprite);
             }
             m_SpriteName = null;
             m_SpriteData = null;
@@ -328,7 +328,7 @@ namespace BelmeZa
         {
             if (!GetSpriteController().LoadTexture(Atlas))
             {
-                AbstractSpriteRendererIgloo<T>.m_Logger.LogError("Unable to load atlas texture, see previous error logs.");
+                m_Logger.LogError("Unable to load atlas texture, see previous error logs.");
             }
         }
 

@@ -175,13 +175,13 @@ namespace BelmeZa
             base.OnEnable();
             OnAtlasChanged();
             // Listeners learn the state on enable without an animation.
-            m_StateUpdated.Invoke((int)CurrentSelectionState, false);
+            m_StateUpdated.Invoke(CurrentSelectionState, false);
         }
 
         protected override void OnDisable()
         {
             base.OnDisable();
-            m_StateUpdated.Invoke((int)CurrentSelectionState, false);
+            m_StateUpdated.Invoke(CurrentSelectionState, false);
         }
 
         protected override void Start()
@@ -193,7 +193,7 @@ namespace BelmeZa
             {
                 // In edit mode listeners are refreshed at once, since no play-mode transitions
                 // happen.
-                m_StateUpdated.Invoke((int)CurrentSelectionState, true);
+                m_StateUpdated.Invoke(CurrentSelectionState, true);
             }
         }
 
@@ -224,7 +224,7 @@ namespace BelmeZa
         {
             // Listeners are told the state before the texture check, so they update even while the
             // texture is still loading.
-            m_StateUpdated.Invoke((int)CurrentSelectionState, true);
+            m_StateUpdated.Invoke(CurrentSelectionState, true);
 
             // Uses Unity's object truth test, so a destroyed texture counts as missing.
             if (!Texture)
@@ -299,7 +299,7 @@ namespace BelmeZa
         {
             if (!GetSpriteController().LoadTexture(Atlas))
             {
-                AbstractToggleIgloo<T>.m_Logger.LogError("Unable to load atlas texture, see previous error logs.");
+                m_Logger.LogError("Unable to load atlas texture, see previous error logs.");
             }
         }
 
@@ -328,7 +328,7 @@ namespace BelmeZa
         {
             base.DoStateTransition(aState, aInstant);
             // Every base transition is mirrored to the listeners with the same instant flag.
-            m_StateUpdated.Invoke((int)CurrentSelectionState, aInstant);
+            m_StateUpdated.Invoke(CurrentSelectionState, aInstant);
         }
 
         #region WRAPPING

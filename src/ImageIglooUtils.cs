@@ -99,15 +99,13 @@ internal class ImageIglooUtils
 				{
 					if ( uvRect.Contains( new Vector2( x, y ) ) )
 					{
-						Color c = aSourceTexture.GetPixel(
+						pixels32[y * aSpriteData.TotalWidth + x] = aSourceTexture.GetPixel(
 							aSpriteData.m_UVPosX + ( x - aSpriteData.m_PaddingLeft ),
 							aSpriteData.m_UVPosY + ( y - aSpriteData.m_PaddingTop ) );
-						pixels32[y * aSpriteData.TotalWidth + x] = c;
 					}
 					else
 					{
-						var c = new Color32( 0, 0, 0, 0 );
-						pixels32[y * aSpriteData.TotalWidth + x] = c;
+						pixels32[y * aSpriteData.TotalWidth + x] = new Color32( 0, 0, 0, 0 );
 					}
 				}
 			}

@@ -29,7 +29,7 @@ namespace BelmeZa.AtlasMaker.Bridge
         public static IRuntimeBridge Self
         {
             // A default bridge is created lazily when Init has not been called.
-            get { return RuntimeBridge.s_Self.IsNullExt() ? (RuntimeBridge.s_Self = new RuntimeBridge()) : RuntimeBridge.s_Self; }
+            get { return s_Self.IsNullExt() ? (s_Self = new RuntimeBridge()) : s_Self; }
         }
         
         /// <summary>
