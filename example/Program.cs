@@ -21,7 +21,7 @@ namespace Example
             GameAssets.StartScene(vLogger);
             GameAtlas vAtlas = GameAssets.CreateAtlas("ui");
 
-            // J1: the atlas data that the atlas picks for each resolution index.
+            // The atlas data that the atlas picks for each resolution index.
             foreach (RData vData in vAtlas.AllAtlasRData)
             {
                 vData.Load();
@@ -30,71 +30,71 @@ namespace Example
             GameAssets.Frames();
             for (int i = 0; i < 3; i++)
             {
-                Console.WriteLine("J1 index {0}: {1}", i, Name(RuntimeBridge.Self.External.GetAtlasData(vAtlas, i)));
+                Console.WriteLine("atlas index {0}: {1}", i, Name(RuntimeBridge.Self.External.GetAtlasData(vAtlas, i)));
             }
 
-            Console.WriteLine("J1 screen {0}x{1}: best index {2}, ratio {3}", Screen.width, Screen.height, ResolutionManager.BestResolutionIndex, ResolutionManager.CurrentResolutionRefRatio);
+            Console.WriteLine("atlas screen {0}x{1}: best index {2}, ratio {3}", Screen.width, Screen.height, ResolutionManager.BestResolutionIndex, ResolutionManager.CurrentResolutionRefRatio);
 
-            // J2: sprites by name.
+            // Sprites by name.
             AtlasData vAtlasData = RuntimeBridge.Self.External.GetAtlasData(vAtlas, ResolutionManager.BestResolutionIndex);
             SpriteData vPaddedData = vAtlasData.FindSpriteData("padded");
-            Console.WriteLine("J2 'padded': rect {0}, {1}x{2} with its padding; 'missing': {3}", vPaddedData.UVRect, vPaddedData.TotalWidth, vPaddedData.TotalHeight, vAtlasData.FindSpriteData("missing") == null ? "none" : "found");
+            Console.WriteLine("sprite data 'padded': rect {0}, {1}x{2} with its padding; 'missing': {3}", vPaddedData.UVRect, vPaddedData.TotalWidth, vPaddedData.TotalHeight, vAtlasData.FindSpriteData("missing") == null ? "none" : "found");
 
-            // J3: two images share the loaded atlas; it unloads when both are gone.
+            // Two images share the loaded atlas; it unloads when both are gone.
             GameImage vFirst = SpawnImage("image A", vAtlas, "plain");
             GameImage vSecond = SpawnImage("image B", vAtlas, "plain");
             GameAssets.Frames();
             RData vEntry = vAtlas.GetEntry(ResolutionManager.BestResolutionIndex);
-            Console.WriteLine("J3 texture {0}, same texture: {1}, same sprite: {2}, atlas loaded: {3}", vFirst.sprite.texture.name, vFirst.sprite.texture == vSecond.sprite.texture, vFirst.sprite == vSecond.sprite, vEntry.target != null);
+            Console.WriteLine("shared cache texture {0}, same texture: {1}, same sprite: {2}, atlas loaded: {3}", vFirst.sprite.texture.name, vFirst.sprite.texture == vSecond.sprite.texture, vFirst.sprite == vSecond.sprite, vEntry.target != null);
             Object.Destroy(vFirst.gameObject);
-            Console.WriteLine("J3 one image destroyed: atlas loaded: {0}", vEntry.target != null);
+            Console.WriteLine("shared cache one image destroyed: atlas loaded: {0}", vEntry.target != null);
             Object.Destroy(vSecond.gameObject);
-            Console.WriteLine("J3 both destroyed: atlas loaded: {0}, texture loaded: {1}", vEntry.target != null, vAtlasData.m_Texture.target != null);
+            Console.WriteLine("shared cache both destroyed: atlas loaded: {0}, texture loaded: {1}", vEntry.target != null, vAtlasData.m_Texture.target != null);
 
-            // J4: sprites cut from the texture.
+            // Sprites cut from the texture.
             GameImage vPadded = SpawnImage("padded", vAtlas, "padded");
             GameImage vBordered = SpawnImage("bordered", vAtlas, "bordered");
             vBordered.FlipHorizontal = true;
             GameImage vRotated = SpawnImage("rotated", vAtlas, "rotated");
             GameAssets.Frames();
             Texture2D vPaddedTexture = vPadded.sprite.texture;
-            Console.WriteLine("J4 padded: {0}x{1} texture of its own: {2}, corner {3}, inside {4}", vPaddedTexture.width, vPaddedTexture.height, vPaddedTexture != vAtlasData.m_Texture.target, (Color32) vPaddedTexture.GetPixel(0, 0), (Color32) vPaddedTexture.GetPixel(3, 3));
-            Console.WriteLine("J4 bordered flipped: border {0} of {1}", vBordered.sprite.border, vAtlasData.FindSpriteData("bordered").Border);
-            Console.WriteLine("J4 rotated: rect {0}, border {1} of {2}", vRotated.sprite.rect, vRotated.sprite.border, vAtlasData.FindSpriteData("rotated").Border);
+            Console.WriteLine("sprite padded: {0}x{1} texture of its own: {2}, corner {3}, inside {4}", vPaddedTexture.width, vPaddedTexture.height, vPaddedTexture != vAtlasData.m_Texture.target, (Color32) vPaddedTexture.GetPixel(0, 0), (Color32) vPaddedTexture.GetPixel(3, 3));
+            Console.WriteLine("sprite bordered flipped: border {0} of {1}", vBordered.sprite.border, vAtlasData.FindSpriteData("bordered").Border);
+            Console.WriteLine("sprite rotated: rect {0}, border {1} of {2}", vRotated.sprite.rect, vRotated.sprite.border, vAtlasData.FindSpriteData("rotated").Border);
             Object.Destroy(vPadded.gameObject);
             Object.Destroy(vBordered.gameObject);
             Object.Destroy(vRotated.gameObject);
 
-            // J5: a persistent atlas stays loaded without users.
+            // A persistent atlas stays loaded without users.
             GameImage vKept = SpawnImage("kept", vAtlas, "plain");
             GameAssets.Frames();
             AtlasMakerCacheManager.CachePersistency.SetPersistent(vAtlas);
             Object.Destroy(vKept.gameObject);
-            Console.WriteLine("J5 persistent: {0}, last image destroyed: atlas loaded: {1}", AtlasMakerCacheManager.CachePersistency.IsPersistent(vAtlas), vEntry.target != null);
+            Console.WriteLine("cache persistent: {0}, last image destroyed: atlas loaded: {1}", AtlasMakerCacheManager.CachePersistency.IsPersistent(vAtlas), vEntry.target != null);
 
-            // J6: one image through its changes.
+            // One image through its changes.
             GameImage vImage = SpawnImage("image", vAtlas, "plain");
             GameAssets.Frames();
-            Console.WriteLine("J6 shows {0}", Name(vImage.sprite));
+            Console.WriteLine("image shows {0}", Name(vImage.sprite));
             vImage.SpriteName = "bordered";
             GameAssets.Frames();
-            Console.WriteLine("J6 changed to {0}, border {1}", Name(vImage.sprite), vImage.sprite.border);
+            Console.WriteLine("image changed to {0}, border {1}", Name(vImage.sprite), vImage.sprite.border);
             vImage.Flip(true, true);
             GameAssets.Frames();
-            Console.WriteLine("J6 flipped both ways: border {0}", vImage.sprite.border);
+            Console.WriteLine("image flipped both ways: border {0}", vImage.sprite.border);
             vImage.SpriteName = "unknown";
-            Console.WriteLine("J6 unknown name: sprite {0}, name {1}", Name(vImage.sprite), vImage.SpriteName ?? "none");
+            Console.WriteLine("image unknown name: sprite {0}, name {1}", Name(vImage.sprite), vImage.SpriteName ?? "none");
             vImage.SpriteName = "rotated";
             GameAssets.Frames();
             vImage.SetNativeSize();
             GameAssets.Frames();
-            Console.WriteLine("J6 rotated {0}, native size {1}", Name(vImage.sprite), vImage.rectTransform.sizeDelta);
+            Console.WriteLine("image rotated {0}, native size {1}", Name(vImage.sprite), vImage.rectTransform.sizeDelta);
             foreach (UIVertex vVertex in vImage.canvasVertices)
             {
-                Console.WriteLine("J6 vertex {0} uv {1}", vVertex.position, vVertex.uv0);
+                Console.WriteLine("image vertex {0} uv {1}", vVertex.position, vVertex.uv0);
             }
 
-            // J7: a button's state sprites, tint and sprite per pointer event.
+            // A button's state sprites, tint and sprite per pointer event.
             GameButton vButton = GameAssets.Spawn<GameButton>("button", aButton =>
             {
                 aButton.targetGraphic = aButton.gameObject.AddComponent<Image>();
@@ -106,10 +106,10 @@ namespace Example
                 aButton.colors = new ColorBlock { normalColor = Color.white, highlightedColor = new Color(1f, 1f, 0f), pressedColor = new Color(1f, 0f, 0f), disabledColor = new Color(0.5f, 0.5f, 0.5f, 0.5f), colorMultiplier = 1f };
             });
             GameAssets.Frames();
-            Console.WriteLine("J7 state sprites: {0}, {1}, {2}", Name(vButton.spriteState.highlightedSprite), Name(vButton.spriteState.pressedSprite), Name(vButton.spriteState.disabledSprite));
-            Point("J7", vButton, () => string.Format("sprite {0}, tint {1}", Name(vButton.image.overrideSprite), vButton.image.canvasColor));
+            Console.WriteLine("button state sprites: {0}, {1}, {2}", Name(vButton.spriteState.highlightedSprite), Name(vButton.spriteState.pressedSprite), Name(vButton.spriteState.disabledSprite));
+            Point("button", vButton, () => string.Format("sprite {0}, tint {1}", Name(vButton.image.overrideSprite), vButton.image.canvasColor));
 
-            // J8: the same for a toggle, swapping sprites.
+            // The same for a toggle, swapping sprites.
             GameToggle vToggle = GameAssets.Spawn<GameToggle>("toggle", aToggle =>
             {
                 aToggle.targetGraphic = aToggle.gameObject.AddComponent<Image>();
@@ -120,21 +120,21 @@ namespace Example
                 aToggle.transition = UGUITransitionState.SpriteSwap;
             });
             GameAssets.Frames();
-            Point("J8", vToggle, () => string.Format("sprite {0}", Name(vToggle.image.overrideSprite)));
+            Point("toggle", vToggle, () => string.Format("sprite {0}", Name(vToggle.image.overrideSprite)));
 
-            // J9: a sprite renderer shows a placeholder until its sprite loads.
+            // A sprite renderer shows a placeholder until its sprite loads.
             GameSpriteRenderer vRenderer = GameAssets.Spawn<GameSpriteRenderer>("renderer", aRenderer =>
             {
                 aRenderer.m_Atlas = vAtlas;
                 aRenderer.m_SpriteName = "plain";
                 aRenderer.m_Alignment = SpriteAlignment.TopLeft;
             });
-            Console.WriteLine("J9 placeholder: {0}", Name(vRenderer.GetComponent<SpriteRenderer>().sprite));
+            Console.WriteLine("sprite renderer placeholder: {0}", Name(vRenderer.GetComponent<SpriteRenderer>().sprite));
             GameAssets.Frames();
             Sprite vRendererSprite = vRenderer.GetComponent<SpriteRenderer>().sprite;
-            Console.WriteLine("J9 loaded: {0}, alignment {1}, pivot {2}, in pixels {3}", Name(vRendererSprite), vRenderer.m_Alignment, vRenderer.m_Pivot, vRendererSprite.pivot);
+            Console.WriteLine("sprite renderer loaded: {0}, alignment {1}, pivot {2}, in pixels {3}", Name(vRendererSprite), vRenderer.m_Alignment, vRenderer.m_Pivot, vRendererSprite.pivot);
 
-            // J10: a colour link follows the button's states.
+            // A colour link follows the button's states.
             vButton.interactable = true;
             GameColorLink vLink = GameAssets.Spawn<GameColorLink>("label", aLink =>
             {
@@ -142,14 +142,14 @@ namespace Example
                 aLink.m_Link = vButton.gameObject;
                 aLink.m_UseLinkColors = true;
             });
-            Point("J10", vButton, () => string.Format("label colour {0}", vLink.GetComponent<Graphic>().color));
+            Point("colour link", vButton, () => string.Format("label colour {0}", vLink.GetComponent<Graphic>().color));
 
-            // J11: the library's tagged log lines reach the logger given to the RuntimeBridge.
+            // The library's tagged log lines reach the logger given to the RuntimeBridge.
             GameColorLink vOrphan = GameAssets.Spawn<GameColorLink>("orphan label", aLink => aLink.gameObject.AddComponent<Image>());
-            Console.WriteLine("J11 link without a selectable enabled: {0}", vOrphan.enabled);
+            Console.WriteLine("log link without a selectable enabled: {0}", vOrphan.enabled);
             foreach (string vLine in vLogger.m_Lines)
             {
-                Console.WriteLine("J11 {0}", vLine);
+                Console.WriteLine("log {0}", vLine);
             }
         }
 

@@ -12,14 +12,14 @@ using Object = UnityEngine.Object;
 namespace AtlasMaker.Tests
 {
     /// <summary>
-    /// One test a job, J1 to J11 as the example names them.
+    /// One test a job, in the order the example shows them.
     /// </summary>
     public class JobTests
     {
         private readonly PointerEventData m_Event = new PointerEventData();
 
         [Fact]
-        public void J1_AtlasPicksItsDataByResolutionIndex()
+        public void AtlasPicksItsDataByResolutionIndex()
         {
             GameAtlas vAtlas = Scene.Atlas();
             Scene.LoadedData(vAtlas);
@@ -32,16 +32,16 @@ namespace AtlasMaker.Tests
         }
 
         [Fact]
-        public void J2_SpriteDataFoundByName()
+        public void SpriteDataFoundByName()
         {
-            AtlasData vAtlasData = GameAssets.CreateAtlasData("j2", 1);
+            AtlasData vAtlasData = GameAssets.CreateAtlasData("names", 1);
 
             Assert.Equal(new Rect(4, 0, 2, 2), vAtlasData.FindSpriteData("padded").UVRect);
             Assert.Null(vAtlasData.FindSpriteData("missing"));
         }
 
         [Fact]
-        public void J3_ImagesShareTheAtlasUntilBothAreDestroyed()
+        public void ImagesShareTheAtlasUntilBothAreDestroyed()
         {
             GameAtlas vAtlas = Scene.Atlas();
             GameImage vFirst = Scene.Image(vAtlas, "plain");
@@ -59,7 +59,7 @@ namespace AtlasMaker.Tests
         }
 
         [Fact]
-        public void J4_SpritesAreCutFromTheTexture()
+        public void SpritesAreCutFromTheTexture()
         {
             GameAtlas vAtlas = Scene.Atlas();
             GameImage vPadded = Scene.Image(vAtlas, "padded");
@@ -76,7 +76,7 @@ namespace AtlasMaker.Tests
         }
 
         [Fact]
-        public void J5_PersistentAtlasStaysLoadedWithoutImages()
+        public void PersistentAtlasStaysLoadedWithoutImages()
         {
             GameAtlas vAtlas = Scene.Atlas();
             GameImage vImage = Scene.Image(vAtlas, "plain");
@@ -89,7 +89,7 @@ namespace AtlasMaker.Tests
         }
 
         [Fact]
-        public void J6_ImageShowsChangesFlipsAndClearsItsSprite()
+        public void ImageShowsChangesFlipsAndClearsItsSprite()
         {
             GameImage vImage = Scene.Image(Scene.Atlas(), "plain");
             GameAssets.Frames();
@@ -116,7 +116,7 @@ namespace AtlasMaker.Tests
         }
 
         [Fact]
-        public void J7_ButtonTintsAndSwapsSpritesPerState()
+        public void ButtonTintsAndSwapsSpritesPerState()
         {
             GameButton vButton = GameAssets.Spawn<GameButton>("button", aButton =>
             {
@@ -142,7 +142,7 @@ namespace AtlasMaker.Tests
         }
 
         [Fact]
-        public void J8_ToggleSwapsSpritesPerState()
+        public void ToggleSwapsSpritesPerState()
         {
             GameToggle vToggle = GameAssets.Spawn<GameToggle>("toggle", aToggle =>
             {
@@ -162,7 +162,7 @@ namespace AtlasMaker.Tests
         }
 
         [Fact]
-        public void J9_SpriteRendererShowsPlaceholderThenSpriteAtItsAlignment()
+        public void SpriteRendererShowsPlaceholderThenSpriteAtItsAlignment()
         {
             GameSpriteRenderer vRenderer = GameAssets.Spawn<GameSpriteRenderer>("renderer", aRenderer =>
             {
@@ -179,7 +179,7 @@ namespace AtlasMaker.Tests
         }
 
         [Fact]
-        public void J10_ColorLinkFollowsTheButtonsStates()
+        public void ColorLinkFollowsTheButtonsStates()
         {
             ColorBlock vColors = new ColorBlock { normalColor = Color.white, highlightedColor = new Color(1, 1, 0), pressedColor = new Color(1, 0, 0), disabledColor = Color.black, colorMultiplier = 1 };
             GameButton vButton = GameAssets.Spawn<GameButton>("button", aButton => aButton.colors = vColors);
@@ -201,7 +201,7 @@ namespace AtlasMaker.Tests
         }
 
         [Fact]
-        public void J11_LibraryLogsThroughTheBridgeLogger()
+        public void LibraryLogsThroughTheBridgeLogger()
         {
             GameAtlas vAtlas = Scene.Atlas();
             RuntimeBridge.Self.External.GetAtlasData(vAtlas, 7);
