@@ -65,13 +65,13 @@ namespace AtlasMaker.Tests
             SpriteData vPlain = vAtlasData.FindSpriteData("plain");
             SpriteData vBordered = vAtlasData.FindSpriteData("bordered");
 
-            Assert.Same(AtlasMakerCache.LoadSprite(vPlain, vTexture, 100), AtlasMakerCache.LoadSprite(vPlain, vTexture, 100, true, true));
-            IAtlasMakerCacheHandle<Sprite> vFlipped = AtlasMakerCache.LoadSprite(vBordered, vTexture, 100, true);
-            Assert.NotSame(AtlasMakerCache.LoadSprite(vBordered, vTexture, 100), vFlipped);
-            Assert.Same(vFlipped, AtlasMakerCache.LoadSprite(vBordered, vTexture, 100, true));
-            IAtlasMakerCacheHandle<Sprite> vTop = AtlasMakerCache.LoadSprite(vPlain, vTexture, 100, new Vector2(0.5f, 1f));
-            Assert.NotSame(AtlasMakerCache.LoadSprite(vPlain, vTexture, 100, Vector2.zero), vTop);
-            Assert.Same(vTop, AtlasMakerCache.LoadSprite(vPlain, vTexture, 100, new Vector2(0.5f, 1f)));
+            Assert.Same(AtlasMakerCache.LoadSprite(vPlain, vTexture, AtlasData.DEFAULT_PIXEL_PER_UNIT), AtlasMakerCache.LoadSprite(vPlain, vTexture, AtlasData.DEFAULT_PIXEL_PER_UNIT, true, true));
+            IAtlasMakerCacheHandle<Sprite> vFlipped = AtlasMakerCache.LoadSprite(vBordered, vTexture, AtlasData.DEFAULT_PIXEL_PER_UNIT, true);
+            Assert.NotSame(AtlasMakerCache.LoadSprite(vBordered, vTexture, AtlasData.DEFAULT_PIXEL_PER_UNIT), vFlipped);
+            Assert.Same(vFlipped, AtlasMakerCache.LoadSprite(vBordered, vTexture, AtlasData.DEFAULT_PIXEL_PER_UNIT, true));
+            IAtlasMakerCacheHandle<Sprite> vTop = AtlasMakerCache.LoadSprite(vPlain, vTexture, AtlasData.DEFAULT_PIXEL_PER_UNIT, new Vector2(0.5f, 1f));
+            Assert.NotSame(AtlasMakerCache.LoadSprite(vPlain, vTexture, AtlasData.DEFAULT_PIXEL_PER_UNIT, Vector2.zero), vTop);
+            Assert.Same(vTop, AtlasMakerCache.LoadSprite(vPlain, vTexture, AtlasData.DEFAULT_PIXEL_PER_UNIT, new Vector2(0.5f, 1f)));
         }
 
         [Fact]
